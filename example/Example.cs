@@ -43,7 +43,6 @@ public static class Example
         List<Player> players = Players();
         string said = line;
         int frames = 1;
-        GameObject button = buttons.Keys.FirstOrDefault(b => b.name == words[0] && b.activeInHierarchy);
         if (words[0] == "join")
         {
             said = "no player can join";
@@ -63,6 +62,7 @@ public static class Example
         }
         else
         {
+            GameObject button = buttons.Keys.FirstOrDefault(b => b.name == words[0] && b.activeInHierarchy);
             said = button ? "pressed " + line : "no button " + line + " on screen";
             if (button)
             {
