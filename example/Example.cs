@@ -113,7 +113,7 @@ public static class Example
 
     public static T Find<T>(string name) => Engine.objects.First(o => o.name == name).GetComponent<T>();
 
-    static string Text(string name) => Find<TextMeshProUGUI>(name).text;
+    public static string Text(string name) => Find<TextMeshProUGUI>(name).text;
 
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 

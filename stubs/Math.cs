@@ -11,7 +11,6 @@ namespace UnityEngine
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => this / magnitude;
         public float this[int i] => i == 0 ? x : i == 1 ? y : z;
-        public override string ToString() => $"({x}, {y}, {z})";
 
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);

@@ -1,5 +1,4 @@
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -32,8 +31,6 @@ public class GameTests
     static GameObject Child(Component parent, string name) => parent.transform.children.First(c => c.gameObject.name == name).gameObject;
 
     static bool Shown(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
-
-    static string Text(string name) => Find<TextMeshProUGUI>(name).text;
 
     static void Clear(Element element)
     {
